@@ -60,6 +60,7 @@ public class CSceneTitle : CSceneBase, CWebApiUserDataDelegate
 
 	protected override void _Start() 
 	{
+	    CAddOn.Instance.Init();
 	    CDownloadList.ResourceRevisionDataLoad();
 		CFilterManager.Instance.LoadAll(false);
 	   if (m_csmanager.getNextSceneData("TAB_DISP_OFF") != null)
