@@ -47,8 +47,8 @@ public static class Program
 				switch (words[0])
 				{
 					case "tap": Host.Touch(TouchPhase.Ended); break;
-					case "press": CPopup.m_OpenPopup.ButtonPress(int.Parse(arg)); break;
-					case "page": WebViewObject.Current.SendMessageFromPage(arg); break;
+					case "press": if (CPopup.m_OpenPopup != null) CPopup.m_OpenPopup.ButtonPress(int.Parse(arg)); break;
+					case "page": if (WebViewObject.Current != null) WebViewObject.Current.SendMessageFromPage(arg); break;
 					case "buy": CAddOnCheck.Instance.BuyAddon(arg, ""); break;
 					case "check": CAddOn.Instance.check(); break;
 					case "finish": CAddOn.Instance.finish(arg); break;
