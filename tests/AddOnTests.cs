@@ -69,9 +69,8 @@ public class AddOnTests : GameTest
 		AppMart_Android.m_BuyAnswer = "WaitForValidationPurchase=S1";
 		CAddOnCheck.Instance.BuyAddon("gem_100", "");
 		CAddOn.Instance.setBuyEndFlg(true);
-		Until(() => Purchases().Count == 1);
+		Until(() => !CAddOn.Instance.m_buyendflg);
 		Assert.Equal("{\"settlementId\":\"S1\",\"productId\":\"gem_100\"}", (string)Purchases()[0]["receipt"]);
-		Assert.False(CAddOn.Instance.m_buyendflg);
 	}
 
 	[Fact]
