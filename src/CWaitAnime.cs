@@ -5,17 +5,13 @@ using UnityEngine;
 /// </summary>
 public class CWaitAnime
 {
-	public static bool m_Waiting;
-
 	public static void waitStart()
 	{
-		m_Waiting = true;
 		Debug.Log("wait start");
 	}
 
 	public static void waitEnd()
 	{
-		m_Waiting = false;
 		Debug.Log("wait end");
 	}
 }
