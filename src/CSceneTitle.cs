@@ -86,19 +86,19 @@ public class CSceneTitle : CSceneBase, CWebApiUserDataDelegate
             {
                CSoundManager.PlayCommonBGM( TITLE_BGM_NO );
             }
-
-            // 状態初期化
-            m_UpdateState = eSCENETITLE_UPDATE_STATE.FADE_WAIT;
-            m_FadeAnimeObj.StartFadeInAnime(CGlobalConfig.FadeTime);
-
-            // A missing "mainrevision" counts as a fresh install, so the master update count is
-            // zeroed and the restore flag set, the same values OnUUIDReceived writes.
-            if (CSaveLoadManager.LoadInt("mainrevision") == CSaveLoadManager.GetErrorCode())
-            {
-               CSaveLoadManager.Save("update_count", 0);
-               CSaveLoadManager.Save("restore", 1);
-            }
          }
+      }
+
+      // 状態初期化
+      m_UpdateState = eSCENETITLE_UPDATE_STATE.FADE_WAIT;
+      m_FadeAnimeObj.StartFadeInAnime(CGlobalConfig.FadeTime);
+
+      // A missing "mainrevision" counts as a fresh install, so the master update count is
+      // zeroed and the restore flag set, the same values OnUUIDReceived writes.
+      if (CSaveLoadManager.LoadInt("mainrevision") == CSaveLoadManager.GetErrorCode())
+      {
+         CSaveLoadManager.Save("update_count", 0);
+         CSaveLoadManager.Save("restore", 1);
       }
    }
 

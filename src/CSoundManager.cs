@@ -30,7 +30,7 @@ public class CSoundManager
 	public static void PlayCommonSE(int no)
 	{
 		Debug.Log("PlayCommonSE " + no);
-		Source(ref m_SESource).PlayOneShot(m_Clips["se_" + no]);
+		Source(ref m_SESource).PlayOneShot(m_Clips.GetValueOrDefault("se_" + no));
 	}
 
 	private static void Load(string name)

@@ -31,15 +31,15 @@ public class TitleTests : GameTest
 	}
 
 	[Fact]
-	public void WithoutSoundManagerObjectNoFadeStartsAndNoTouchIsTaken()
+	public void WithoutLoadedSoundTitleStillFadesInAndTakesTheTouch()
 	{
 		new GameObject("StartTexture").AddComponent<CStartTextureAnime>();
 		new GameObject().AddComponent<CSceneTitle>();
 		Frames(30);
 		Host.Touch(TouchPhase.Ended);
-		Frames(2);
-		Assert.False(Logged("fade in"));
-		Assert.False(Logged("PlayCommonSE"));
+		Until(() => Logged("WebApi RESTORE_ALL_DATA"));
+		Assert.True(Logged("fade in"));
+		Assert.False(Logged("PlayCommonBGM"));
 	}
 
 	[Fact]
