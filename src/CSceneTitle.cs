@@ -201,14 +201,14 @@ public class CSceneTitle : CSceneBase, CWebApiUserDataDelegate
       // タッチ
       if( Input.touchCount > 0 )
       {
-         TouchPhase   TouchStart = Input.GetTouch(0).phase;
+         TouchPhase   FirstTouchPhase = Input.GetTouch(0).phase;
          // Only a finger lift on the first touch counts, so one tap triggers once rather than
          // every frame it is held.
-         if( TouchStart == TouchPhase.Ended )
+         if( FirstTouchPhase == TouchPhase.Ended )
          {
 			CSoundManager.PlayCommonSE( TITLE_START_SE_NO );
 
-			if (IsGetPlayserStatus() == true)		// プレイヤーデータがあるかどうか
+			if (IsGetPlayerStatus() == true)		// プレイヤーデータがあるかどうか
 			{
 				// Marks the purchase check as pending; CheckOldBuy starts the check while this is
 				// true and finishes once it turns false.
@@ -250,14 +250,14 @@ public class CSceneTitle : CSceneBase, CWebApiUserDataDelegate
       GameObject TextureObject = GameObject.Find("StartTexture");
       TextureObject.GetComponent<CStartTextureAnime>().AnimeReset();
         
-        CheckPlayserStatus();
+        CheckPlayerStatus();
    }
 
 
     // プレイヤーデータがあるかどうか
-    void CheckPlayserStatus()
+    void CheckPlayerStatus()
     {
-        // Assumes the status file exists and holds both integer keys; IsGetPlayserStatus only
+        // Assumes the status file exists and holds both integer keys; IsGetPlayerStatus only
         // checked that it loads.
         string _Key = "player.play_status/header.json";
         string _data = CFileManager.LoadObject(_Key, true);
@@ -304,7 +304,7 @@ public class CSceneTitle : CSceneBase, CWebApiUserDataDelegate
     }
 
 
-    bool IsGetPlayserStatus()
+    bool IsGetPlayerStatus()
     {
         string _Key = "player.play_status/header.json";
         string _data = CFileManager.LoadObject(_Key, false);
