@@ -50,7 +50,7 @@ public class CSceneWebViewRoom : CSceneBase
         {
             // Frames turned into seconds, e.g. 45 frames at 30 fps is 1.5 s, compared against the
             // configured wait.
-            float wait_time = (float)m_fade_wait_count / (float)CGlobalConfig.FrameRate;
+            float wait_time = (float)m_fade_wait_count / CGlobalConfig.FrameRate;
             if (CGlobalConfig.WebViewSceneFadeWaitTime < wait_time)
             {
                 m_UpdateState = eSCENE_UPDATE_STATE.URL_COMMAND_ACTION;
